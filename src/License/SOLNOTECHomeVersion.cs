@@ -135,7 +135,7 @@ namespace SOLNOTEC.License
 			{
 				// Each label is tried in turn and the first match wins; null output is searched as
 				// empty and matches nothing.
-				m = Regex.Match(output ?? string.Empty, Regex.Escape(k) + @"\s+v(\d+)\.(\d+)\.(\d+)");
+				m = Regex.Match(output ?? string.Empty, Regex.Escape(k) + @"\s+v((\d+)\.(\d+)\.\d+)");
 
 				if (m.Success)
 					break;
