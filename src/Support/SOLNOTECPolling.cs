@@ -33,7 +33,6 @@ namespace SOLNOTEC.Support
 		private int backoffMaximumPriv = 3600;
 		private int intervalSeconds;
 		private int waitSeconds;
-		private Thread pollThread;
 		private readonly ManualResetEvent stopped = new ManualResetEvent(false);
 
 		/// <summary>
@@ -64,7 +63,7 @@ namespace SOLNOTEC.Support
 
 			intervalSeconds = seconds;
 			waitSeconds = seconds;
-			pollThread = new Thread(run);
+			Thread pollThread = new Thread(run);
 			pollThread.IsBackground = true;
 			pollThread.Priority = lowPriority ? ThreadPriority.BelowNormal : ThreadPriority.Normal;
 			pollThread.Start();
