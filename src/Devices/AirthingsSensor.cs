@@ -273,8 +273,8 @@ namespace SOLNOTEC.Devices
         }
 
         /// <summary>
-        /// Joins name, model, home, availability, every flag with its value, lastSeen ticks and the
-        /// base class's reported fields into one string. The apply methods compare two of these
+        /// Joins name, model, home, type, availability, every flag with its value, lastSeen ticks and
+        /// the base class's reported fields into one string. The apply methods compare two of these
         /// strings, so a field left out here can change without apply returning true.
         /// </summary>
         private string readingDigest()
@@ -284,6 +284,7 @@ namespace SOLNOTEC.Devices
             fields.Add(Name);
             fields.Add(Model);
             fields.Add(Home);
+            fields.Add(DeviceType);
             fields.Add(isAvailable.ToString());
             fields.Add(string.Format(ap.la(686901724), hasTemperature, temperature));
             fields.Add(string.Format(ap.la(686901724), hasHumidity, humidity));

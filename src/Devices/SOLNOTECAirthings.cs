@@ -202,8 +202,10 @@ namespace SOLNOTEC.Devices
 			{
 				onBegin?.Invoke();
 
-				// Stop any polling in progress.
+				// Stop any polling in progress; the client counts as linked again only once the
+				// new sign-in succeeds.
 				stopPolling();
+				isLinked = false;
 
 				// Reset the client for a fresh sign-in.
 				lock (clientLock)
