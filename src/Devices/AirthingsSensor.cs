@@ -14,7 +14,7 @@ using SOLNOTEC.BaseClass;
 
 namespace SOLNOTEC.Devices
 {
-    public class AirthingsSensor : SOLNOTEC.BaseClass.SOLNOTECSensorDevice
+    public class AirthingsSensor : SOLNOTECSensorDevice
     {
         /// <summary>
         /// These keys are compared with a reading's sensorType in both switches below; matching is
@@ -279,7 +279,6 @@ namespace SOLNOTEC.Devices
         /// </summary>
         private string readingDigest()
         {
-            SOLNOTECAirQuality quality = airQuality;
             List<string> fields = new List<string>();
             fields.Add(Name);
             fields.Add(Model);
@@ -292,15 +291,15 @@ namespace SOLNOTEC.Devices
             fields.Add(string.Format(ap.la(686901724), hasLightLevel, lightLevel));
             fields.Add(string.Format(ap.la(686901724), hasRelativeLight, relativeLight));
             fields.Add(string.Format(ap.la(686901724), hasBatteryLevel, batteryLevel));
-            fields.Add(string.Format(ap.la(686901724), quality.hasRadon, quality.radon));
-            fields.Add(string.Format(ap.la(686901724), quality.hasCarbonDioxide, quality.carbonDioxide));
-            fields.Add(string.Format(ap.la(686901724), quality.hasVoc, quality.vocPpb));
-            fields.Add(string.Format(ap.la(686901724), quality.hasPm2p5, quality.pm2p5));
+            fields.Add(string.Format(ap.la(686901724), airQuality.hasRadon, airQuality.radon));
+            fields.Add(string.Format(ap.la(686901724), airQuality.hasCarbonDioxide, airQuality.carbonDioxide));
+            fields.Add(string.Format(ap.la(686901724), airQuality.hasVoc, airQuality.vocPpb));
+            fields.Add(string.Format(ap.la(686901724), airQuality.hasPm2p5, airQuality.pm2p5));
             fields.Add(lastSeen.Ticks.ToString());
             fields.Add(string.Format(ap.la(686899251),
                 temperatureReported, humidityReported, pressureReported, lightLevelReported, relativeLightReported, batteryLevelReported));
             fields.Add(string.Format(ap.la(686899242),
-                quality.radonReported, quality.carbonDioxideReported, quality.vocReported, quality.pm2p5Reported));
+                airQuality.radonReported, airQuality.carbonDioxideReported, airQuality.vocReported, airQuality.pm2p5Reported));
             return string.Join(ap.la(686899231), fields);
         }
     }
