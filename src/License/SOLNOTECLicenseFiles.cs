@@ -530,7 +530,7 @@ namespace SOLNOTEC.License
 			}
 			catch (Exception e)
 			{
-				onException?.Invoke($"Checking flag.", e);
+				onException?.Invoke(@"Checking flag.", e);
 			}
 
 			return false;
